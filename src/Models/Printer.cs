@@ -1,0 +1,7 @@
+namespace PrinterHub.Models;
+
+public class Printer
+{
+    public string Name { get; set; } = string.Empty;
+    public bool IsDefault { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace PrinterHub.Models;
+
+public class SetDefaultPrinterRequest
+{
+    public string? PrinterName { get; set; }
+}
