@@ -147,18 +147,23 @@ public class PrintersController : ControllerBase
             if (request.Copies < 1) request.Copies = 1;
             if (request.FontSize < 6 || request.FontSize > 72) request.FontSize = 12;
 
-            // Fire and forget - don't await the print job
-            _ = Task.Run(async () =>
-            {
-                await _printerService.PrintTextAsync(
-                    request.Text,
-                    request.PrinterName,
-                    request.Copies,
-                    request.JobName,
-                    request.FontSize);
-            });
+            var queued = await _printerService.PrintTextAsync(
+                request.Text,
+                request.PrinterName,
+                request.Copies,
+                request.JobName,
+                request.FontSize);
 
             var printerTarget = string.IsNullOrEmpty(request.PrinterName) ? "default printer" : request.PrinterName;
+            if (!queued)
+            {
+                return BadRequest(new ApiResponse<bool>
+                {
+                    Success = false,
+                    Message = $"Failed to queue print job for {printerTarget}"
+                });
+            }
+
             return Ok(new ApiResponse<bool>
             {
                 Success = true,

@@ -53,7 +53,8 @@ public class PrinterService : IPrinterService
         var startInfo = new ProcessStartInfo(fileName, arguments)
         {
             RedirectStandardInput = input != null,
-            RedirectStandardOutput = true
+            RedirectStandardOutput = true,
+            Environment = { ["LC_ALL"] = "C" } // lpstat's output is read in English
         };
         using var process = Process.Start(startInfo)!;
         if (input != null)

@@ -14,12 +14,11 @@ namespace PrinterHub.Tests;
 /// </summary>
 public class PrintersControllerTests
 {
-    private readonly PrinterService _printerService = new();
     private readonly PrintersController _controller;
 
     public PrintersControllerTests()
     {
-        _controller = new PrintersController(_printerService, NullLogger<PrintersController>.Instance);
+        _controller = new PrintersController(new PrinterService(), NullLogger<PrintersController>.Instance);
     }
 
     private static T? Data<T>(ActionResult<ApiResponse<T>> result, int statusCode)
@@ -49,6 +48,7 @@ public class PrintersControllerTests
     [Fact]
     public async Task SetDefaultPrinter_IsReadBackAndMarkedInTheList()
     {
+        Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8"); // CUPS translates lpstat's output
         foreach (var name in new[] { "Office", "Lab" })
         {
             Assert.True(Data(await _controller.SetDefaultPrinter(new SetDefaultPrinterRequest { PrinterName = name }), 200));
@@ -83,11 +83,6 @@ public class PrintersControllerTests
         Assert.False(Data(await _controller.SetDefaultPrinter(new SetDefaultPrinterRequest { PrinterName = " " }), 400));
         Assert.False(Data(await _controller.SetDefaultPrinter(new SetDefaultPrinterRequest { PrinterName = "NoSuchPrinter" }), 400));
         Assert.False(Data(await _controller.PrintText(new PrintTextRequest { Text = " " }), 400));
-    }
-
-    [Fact]
-    public async Task PrintTextAsync_FailsForAnUnknownPrinter()
-    {
-        Assert.False(await _printerService.PrintTextAsync("text", "NoSuchPrinter"));
+        Assert.False(Data(await _controller.PrintText(new PrintTextRequest { Text = "text", PrinterName = "NoSuchPrinter" }), 400));
     }
 }
